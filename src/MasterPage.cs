@@ -58,7 +58,9 @@ namespace Samples.Precompiled
             // register client scripts
             this.Page.ClientScript.RegisterClientScriptInclude("Samples.Precompiled.Main.js", this.Page.ClientScript.GetWebResourceUrl(typeof(MasterPage), "Samples.Precompiled.Main.js"));
 
-            if(this.Request.Path.ToLower().Contains("treeview.aspx")){
+            // FilePath, not Path: under Mono, Server.Transfer sets Path to the target page, while
+            // FilePath keeps the requested one.
+            if(this.Request.FilePath.ToLower().Contains("treeview.aspx")){
                 this.Page.ClientScript.RegisterClientScriptBlock(GetType(), "preCachePageBorders", "preCachePageBorders();", true);
             }
 

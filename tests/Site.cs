@@ -1,5 +1,5 @@
 /*
- * Test helper: the site folder, and one xsp4 server over it on a free 127.0.0.1 port, started
+ * Test helper: the site folder, and one xsp4 server (the stand-in in stubs/xsp4) over it on a free 127.0.0.1 port, started
  * with MONO_IOMAP=all as the README starts it, and stopped when the tests end.
  */
 using System;
@@ -28,7 +28,8 @@ namespace Samples.Precompiled.Tests
             listener.Stop();
             BaseUrl = "http://127.0.0.1:" + port;
 
-            var start = new ProcessStartInfo("xsp4", "--address 127.0.0.1 --port " + port + " --nonstop --root \"" + Root + "\"");
+            string xsp4 = Path.Combine(Path.GetDirectoryName(Root), "stubs", "xsp4", "xsp4");
+            var start = new ProcessStartInfo(xsp4, "--address 127.0.0.1 --port " + port + " --nonstop --applications \"/:" + Root + "\"");
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
