@@ -8,7 +8,7 @@ using System.Web.UI;
 
 [assembly: AssemblyTitle("Samples.Precompiled")]
 [assembly: WebResource("Samples.Precompiled.Main.css", "text/css")]
-[assembly: WebResource("Samples.Precompiled.Main.js", "text/javascript")]
+[assembly: WebResource("Samples.Precompiled.Main.js", "text/javascript", PerformSubstitution = true)]
 [assembly: WebResource("Samples.Precompiled.images.border_top.gif", "image/gif")]
 [assembly: WebResource("Samples.Precompiled.images.border_bottom.gif", "image/gif")]
 [assembly: InternalsVisibleTo("Samples.Precompiled.Tests")]

@@ -55,7 +55,7 @@ namespace Samples.Precompiled
             // Defines codeViewerCallBack(arg, callback) so client script can request a file's
             // source; a failed callback shows an alert.
             Page.ClientScript.RegisterClientScriptBlock(GetType(), "CodeViewer"
-                , "function codeViewerCallBack(arg, callback) { " +  Page.ClientScript.GetCallbackEventReference(this, "arg", "callback", "function() { alert('error'); }", false) + "; }"
+                , "function codeViewerCallBack(arg, callback) { " +  Page.ClientScript.GetCallbackEventReference(this, "arg", "callback", null, "function() { alert('error'); }", false) + "; }"
                 , true);
 
             int langID = _defaultLang;
