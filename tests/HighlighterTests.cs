@@ -51,6 +51,20 @@ namespace Samples.Precompiled.Tests
         }
 
         [Fact]
+        public void Xml_BracketedSectionKeepsItsOpeningBracket()
+        {
+            Assert.Equal("<pre class='coloredcode'>&lt;<span class='tag'>a</span>&gt;<span class='ec'>&lt;![CDATA[</span>x &lt; y<span class='ec'>]]</span>&gt;&lt;/<span class='tag'>a</span>&gt;</pre>",
+                new XmlHighlighter().ColorCode("<a><![CDATA[x < y]]></a>"));
+        }
+
+        [Fact]
+        public void Vb_ApostropheInStringStartsNoComment()
+        {
+            Assert.Equal("<pre class='coloredcode'><span class='kwd'>Dim</span> s = <span class='st'>&quot;it's&quot;</span> <span class='cmt'>' &quot;x&quot;</span></pre>",
+                new VbHighlighter().ColorCode("Dim s = \"it's\" ' \"x\""));
+        }
+
+        [Fact]
         public void LineNumbers_StartAtZero()
         {
             Assert.Equal("<pre class='coloredcode'><span class='lnnmbr'>0   </span>&lt;<span class='tag'>a</span>&gt;\n<span class='lnnmbr'>1   </span>x\n</pre>",

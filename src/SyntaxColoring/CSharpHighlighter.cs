@@ -4,8 +4,8 @@
  * are then wrapped in spans, and the saved comments and strings are put back in their own spans.
  * Each placeholder is "--cmt:" or "--str:" plus a GUID, so it holds only letters, digits, dashes
  * and a colon and passes through encoding and the keyword pass unchanged. The comments and strings
- * dictionaries are filled by the evaluators during InternalColorCode and read at its end; this
- * class adds entries and never removes them.
+ * dictionaries are emptied at the start of InternalColorCode, filled by the evaluators during it
+ * and read at its end.
  */
 using System;
 using System.Collections.Specialized;
@@ -37,7 +37,8 @@ namespace Samples.Precompiled.SyntaxColoring
             reCommentSingleLine = new Regex(@"(?<!:)//.*(?=\s?)", RegexOptions.Compiled);
             reCommentMultiLine = new Regex(@"/\*[\s\S]*?\*/", RegexOptions.Compiled);
             reXmlComment = new Regex(@"///.*(?=\s?)", RegexOptions.Compiled);
-            reXmlCommentInternal = new Regex(@"<.*?>", RegexOptions.Compiled);
+            // Comments are encoded before this pass, so it matches encoded tags.
+            reXmlCommentInternal = new Regex(@"&lt;.*?&gt;", RegexOptions.Compiled);
             reGenerics = new Regex(@"&lt;([^\s/]+?)&gt;", RegexOptions.Compiled);
             // Matches a double- or single-quoted literal with no quote of the same kind inside, so
             // "a" and 'b' each become one placeholder.
@@ -62,6 +63,8 @@ namespace Samples.Precompiled.SyntaxColoring
             Regex r = null;
             Regex r2 = null;
             string sourceCode = code;
+            comments.Clear();
+            strings.Clear();
             // Comments are taken out before strings, so a quote inside a comment never starts a
             // string placeholder.
             sourceCode = reCommentMultiLine.Replace(sourceCode, new MatchEvaluator(CommentEvaluator));

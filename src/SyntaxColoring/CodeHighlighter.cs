@@ -88,8 +88,8 @@ namespace Samples.Precompiled.SyntaxColoring
         private Regex reHtmlTags;
 
         /// <summary>
-        /// Each maps a placeholder token to the original text; the evaluators fill them and
-        /// InternalColorCode reads them back.
+        /// Each maps a placeholder token to the original text; InternalColorCode empties them,
+        /// the evaluators fill them and InternalColorCode reads them back.
         /// </summary>
         private HybridDictionary comments;
         private HybridDictionary pageDirectives;
@@ -128,6 +128,8 @@ namespace Samples.Precompiled.SyntaxColoring
         protected override string InternalColorCode(string code)
         {
             string informattedCode = code;
+            comments.Clear();
+            inlineScripts.Clear();
 
             #region Replace no homogeneous portions of code
 

@@ -3,8 +3,8 @@
  * comments and then double-quoted strings are swapped for GUID placeholder keys, and the remaining
  * text is HTML-encoded. Keywords and directive lines are wrapped in 'kwd' spans, and the saved
  * comments and strings are encoded and put back in 'cmt' and 'st' spans. The comments and strings
- * dictionaries are instance fields filled by the evaluators during InternalColorCode and read at
- * its end; this class adds entries and never removes them.
+ * dictionaries are instance fields emptied at the start of InternalColorCode, filled by the
+ * evaluators during it and read at its end.
  */
 using System;
 using System.Collections.Specialized;
@@ -29,8 +29,10 @@ namespace Samples.Precompiled.SyntaxColoring
             // m.Value.
             reString = new Regex(@"(""[^""]*"")", RegexOptions.Compiled);
             // A comment runs from an apostrophe to the end of its line, since '.' stops at a
-            // newline; in Dim x = 1 ' count the match is "' count".
-            reComment = new Regex(@"'.*(?=\s?)", RegexOptions.Compiled);
+            // newline; in Dim x = 1 ' count the match is "' count". The lookbehind asks for an
+            // even number of quotes before the apostrophe on its line, so one inside a string
+            // starts no comment.
+            reComment = new Regex(@"(?<=^[^""\n]*(?:""[^""\n]*""[^""\n]*)*)'.*(?=\s?)", RegexOptions.Compiled | RegexOptions.Multiline);
             keywords = new string[] {
                                    "AddHandler" ,"AddressOf" ,"AndAlso" ,"Alias" ,"And" ,"Ansi" ,"As" ,"Assembly" ,"Auto" ,
                                    "ByRef" ,"ByVal" ,
@@ -64,6 +66,8 @@ namespace Samples.Precompiled.SyntaxColoring
             Regex r = null;
             Regex r2 = null;
             string sourceCode = code;
+            comments.Clear();
+            strings.Clear();
 
             // Comments are removed before strings, so a quote inside a comment does not start a
             // string placeholder.

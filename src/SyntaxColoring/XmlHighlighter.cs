@@ -3,8 +3,8 @@
  * GUID placeholders. The text is then encoded while each tag is rebuilt with its name and
  * attributes in spans, and finally the saved sections are put back. ReplaceEncoded is the shared
  * step: it encodes the text between matches and lets an evaluator build each match's markup, and
- * XmlTagEvaluator reuses it on attribute text. The comments dictionary is filled during
- * InternalColorCode and read at its end; entries are never removed.
+ * XmlTagEvaluator reuses it on attribute text. The comments dictionary is emptied at the start of
+ * InternalColorCode, filled during it and read at its end.
  */
 using System;
 using System.Collections.Specialized;
@@ -29,9 +29,10 @@ namespace Samples.Precompiled.SyntaxColoring
             // value like "" does not match and stays plain encoded text.
             reString = new Regex(@"(.+?=)\s*?((""[^""]+"")|('[^']+'))", RegexOptions.Compiled);
             reComment = new Regex(@"<!--[\s\S]*?-->", RegexOptions.Compiled);
-            // '.' does not cross newlines, so only a section on one line matches; the closing '>'
-            // is outside the match and is encoded with the surrounding text.
-            reEntityComment = new Regex(@"<(!\[.*?\[)(.*?)(\]\])", RegexOptions.Compiled);
+            // '.' does not cross newlines, so only a section on one line matches; group 1 holds
+            // the opening '<', and the closing '>' is outside the match and is encoded with the
+            // surrounding text.
+            reEntityComment = new Regex(@"(<!\[.*?\[)(.*?)(\]\])", RegexOptions.Compiled);
             // For <a href="x"/>, group 1 is empty, group 2 is "a", group 3 is ' href="x"' and
             // group 4 is "/", since the lazy group 3 leaves trailing slashes or question marks to
             // group 4; for </a>, group 1 is "/".
@@ -42,6 +43,7 @@ namespace Samples.Precompiled.SyntaxColoring
         protected override string InternalColorCode(string code)
         {
             string sourceCode = code;
+            comments.Clear();
             sourceCode = reComment.Replace(sourceCode, new MatchEvaluator(CommentEvaluator));
             sourceCode = reEntityComment.Replace(sourceCode, new MatchEvaluator(CommentEvaluator));
             // Placeholders hold no tag characters, so they pass through as plain encoded text and
