@@ -162,7 +162,7 @@ namespace Samples.Precompiled.SyntaxColoring
 
         private string XmlCommentTagEvaluator(Match m)
         {
-            return "<span class='cmtg'>" + m.Value.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
+            return "<span class='cmtg'>" + m.Value + "</span>";
         }
 
         /// <summary>
