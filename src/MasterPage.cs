@@ -1,6 +1,6 @@
 /*
  * Master page code for the samples site. It attaches the embedded stylesheet and script, shows the
- * code viewer only on demo pages, and styles or rewrites menu links during data binding. Static
+ * code viewer only on demo pages, and styles or rewrites menu links before they render. Static
  * helpers map between a quickstart page URL and its default.aspx?doc= form; the request hook uses
  * them to transfer requests and IsUrlPage to find the menu item for the current request.
  * rMenu_ItemDataBound highlights that item and binds rSections to its sections.
@@ -69,7 +69,7 @@ namespace Samples.Precompiled
             codeViewer.Visible = IsSourceCodePage;
         }
 
-        protected void hl_DataBinding(object sender, System.EventArgs e)
+        protected void hl_PreRender(object sender, System.EventArgs e)
         {
             HyperLink hl = (HyperLink)sender;
             // Absolute http links get external styling and open in a new window. When Is9Rays
