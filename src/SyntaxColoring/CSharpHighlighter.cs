@@ -117,7 +117,6 @@ namespace Samples.Precompiled.SyntaxColoring
                 }
                 else if (reCommentMultiLine.IsMatch(val) || reCommentSingleLine.IsMatch(val))
                 {
-                    val = val.Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"&", "\"&amp;");       
                     sourceCode = sourceCode.Replace(key, "<span class='cmt'>" + val + "</span>");        
                 }
             }
